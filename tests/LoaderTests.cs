@@ -1,8 +1,3 @@
-using System;
-using System.Collections.Generic;
-using System.IO;
-using System.Linq;
-using System.Threading.Tasks;
 using ObsaVex.Support.UI.Contracts;
 using RPD.DAL;
 using Xunit;
@@ -53,11 +48,8 @@ namespace Rpd.Tests {
 			File.WriteAllText(notZip, "не архив");
 			var config = _loader.AvailablePsnConfigruations.First();
 
-			var noDevice = Assert.Throws<IOException>(() => _loader.GetNandFlashRepository(emptyDirectory, config, config, config).Open(ea => { }, ea => { }));
-			var noArchive = Assert.Throws<IOException>(() => _loader.GetZippedRepository(notZip).Open(ea => { }, ea => { }));
-
-			Assert.Contains(emptyDirectory, noDevice.Message);
-			Assert.Contains(notZip, noArchive.Message);
+			Assert.Contains(emptyDirectory, Assert.Throws<IOException>(() => _loader.GetNandFlashRepository(emptyDirectory, config, config, config).Open(ea => { }, ea => { })).Message);
+			Assert.Contains(notZip, Assert.Throws<IOException>(() => _loader.GetZippedRepository(notZip).Open(ea => { }, ea => { })).Message);
 		}
 
 		[Fact]

@@ -1,9 +1,5 @@
-using System;
-
 namespace ObsaVex.Support.UI.Contracts {
-	/// <summary>
-	/// Hands a callback over to the UI thread.
-	/// </summary>
+	// Hands a callback over to the UI thread
 	public interface IUiNotifier {
 		void Notify(Action notifyAction);
 	}

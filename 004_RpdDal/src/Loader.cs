@@ -1,7 +1,3 @@
-using System;
-using System.Collections.Generic;
-using System.IO;
-using System.Linq;
 using System.Xml.Linq;
 using ObsaVex.Support.Reflection;
 using ObsaVex.Support.UI.Contracts;

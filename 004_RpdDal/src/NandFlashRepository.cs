@@ -1,14 +1,8 @@
-using System;
 using System.Buffers.Binary;
-using System.Collections.Generic;
-using System.IO;
 using ObsaVex.Support.UI.Contracts;
 
 namespace RPD.DAL {
-	/// <summary>
-	/// The NAND flash of an RPD block, seen as a directory: RECORDS.BIN lists the records,
-	/// PSN0.BIN to PSN2.BIN hold each channel's pages. Nothing is written to it.
-	/// </summary>
+	// An RPD block's NAND flash (a directory), read only; README tells its layout
 	public class NandFlashRepository : IRepository {
 		private const int PageSize = 2048;
 		private const int RecordSize = 16;
@@ -27,7 +21,6 @@ namespace RPD.DAL {
 
 		public void Open(Action<OnCompleteEventArgs> onComplete, Action<OnProgressChangeEventArgs> onProgressChange) {
 			try {
-				// Header: locomotive number (2 bytes), section number; then 16-byte records up to erased flash (0xFF)
 				var data = File.ReadAllBytes(Path.Combine(_nandPath, "RECORDS.BIN"));
 				var psns = new List<PsnLog>();
 				for (var pos = 3; pos + RecordSize <= data.Length && data[pos] != 0xFF; pos += RecordSize) {

@@ -1,6 +1,3 @@
-using System;
-using System.Collections.Generic;
-
 namespace RPD.DAL {
 	public enum PsnLogType {
 		Fixed,

@@ -1,16 +1,9 @@
-using System;
-using System.Collections.Generic;
-using System.IO;
 using System.IO.Compression;
-using System.Linq;
-using System.Threading.Tasks;
 using System.Xml.Linq;
 using ObsaVex.Support.UI.Contracts;
 
 namespace RPD.DAL {
-	/// <summary>
-	/// A .rpd file: a zip archive with Records.xml, which lists the records, and one &lt;Id&gt;.bin per record.
-	/// </summary>
+	// A .rpd file: a zip with Records.xml and one <Id>.bin per record
 	public class ZippedRepository : IRepository {
 		private const string RecordsEntryName = "Records.xml";
 

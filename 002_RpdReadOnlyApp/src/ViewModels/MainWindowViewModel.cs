@@ -52,8 +52,9 @@ namespace Rpd.ReadOnlyApp.ViewModels {
 				.CreateFromTask(async () => {
 					// Select directory command
 					var path = await winSys.ShowOpenFolderDialogAsync("Выберите директорию с данными РПД", null);
-					// The dialog result is stored as is, without a check for a cancelled dialog,
-					// before loading starts.
+					// A cancelled dialog (null or empty path) changes nothing.
+					if (string.IsNullOrEmpty(path))
+						return;
 					SourceDataPath = path;
 					try {
 						Status = "Загрузка информации о записях...";
