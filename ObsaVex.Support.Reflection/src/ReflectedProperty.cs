@@ -16,17 +16,17 @@ namespace ObsaVex.Support.Reflection
 		public static String GetFullName<T>(Expression<Func<T>> property)
 		{
 			var memberExpression = GetMemberInfo(property);
-			var name = memberExpression.Member.DeclaringType;
-			if (name == null)
+			var declaringType = memberExpression.Member.DeclaringType;
+			if (declaringType == null)
 				throw new NullReferenceException("DeclaringType");
 
-			return name.FullName + "." + memberExpression.Member.Name;
+			return declaringType.FullName + "." + memberExpression.Member.Name;
 		}
 
 		private static MemberExpression GetMemberInfo(Expression method) {
 			var lambda = method as LambdaExpression;
 			if (lambda == null)
-				throw new Exception("method must be of type " + typeof(LabelExpression).FullName);
+				throw new Exception("method must be of type " + typeof(LambdaExpression).FullName);
 
 			MemberExpression expr;
 			// A conversion node wraps the member when the lambda's result type differs from the
