@@ -3,7 +3,6 @@ namespace Rpd.ReadOnlyApp.Views
 	public class PsnLogView : Avalonia.Controls.UserControl
 	{
 		public PsnLogView()
-			: base()
 		{
 			InitializeComponent();
 		}
